@@ -32,7 +32,7 @@ namespace web.velveria.co.kr.Controllers
             //message request
             string urlInfo = "";            //회신번호를 넘어가는 주소
 
-            Uri serverUri = new Uri("https://toll.surem.com:440/message/direct_call_sms_return_post.asp");
+            Uri serverUri = new Uri(System.Configuration.ConfigurationManager.AppSettings["SmsGatewayUrl"]);
 
             string responsedata = string.Empty;
             try

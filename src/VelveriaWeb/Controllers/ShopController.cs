@@ -5,17 +5,12 @@ using System.Web.Mvc;
 using System.Reflection;
 using System.Data;
 using NIHAzure.Storage;
-using Velveria.Framework.StdNet;
 using Velveria.Framework.DataValue.Shop;
-using Velveria.Framework.DataValue.Store;
-using Velveria.Framework.DataValue.Common;
 using Velveria.Framework.DataValue.Log;
 using Velveria.Framework.Manager;
 
 using Newtonsoft.Json;
 using web.velveria.co.kr.Models;
-using web.velveria.co.kr.Common;
-using web.velveria.co.kr.Service;
 
 namespace web.velveria.co.kr.Controllers
 {
@@ -446,7 +441,7 @@ namespace web.velveria.co.kr.Controllers
                     BlobManager bm = new BlobManager(System.Configuration.ConfigurationManager.ConnectionStrings["StorageConnection"].ConnectionString);
                     long paySeed = DateTime.Now.Ticks;
                     FullPath = String.Format("{0}/{1}/{2}/{3}_{4}_{5}.png", Velveria.API.Resource.image_url, Velveria.API.Resource.container_name, "review", model.shop_idx, model.u_idx, paySeed);
-                    bm.PutBlob(Velveria.API.Resource.container_name, paySeed.ToString(), model.review_image, "review");
+                    bm.PutBlob(Velveria.API.Resource.container_name, String.Format("{0}_{1}_{2}.png", model.shop_idx, model.u_idx, paySeed), model.review_image, "review");
                     LogDac _logDac = new LogDac();
                     _logDac.Usp_Web_Log_insert(check, JsonConvert.SerializeObject(dicRes, Formatting.Indented), String.Format("container : {0}, filename : {1}, rename : {2}", Velveria.API.Resource.container_name, paySeed, FullPath), "web", "checkResult", controller + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientips);
                 }

@@ -7,7 +7,7 @@ using System.Web.Mvc;
 using Velveria.Framework.DataValue.User;
 using Newtonsoft.Json.Linq;
 using Velveria.Framework.Util;
-using Velveria.Framework.Manager.EnumMgr;
+using static Velveria.Framework.Manager.EnumMgr;
 using System.Reflection;
 
 using Newtonsoft.Json;

@@ -10,7 +10,6 @@ using System.Security.Principal;
 using Velveria.Framework.DataValue.App;
 using Velveria.Framework.DataValue.Log;
 using Velveria.Framework.DataValue.User;
-using NIHAzure.Cache;
 
 namespace web.velveria.co.kr.Controllers
 {

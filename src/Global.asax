@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="web.velveria.co.kr.MvcApplication" Language="C#" %>

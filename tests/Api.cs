@@ -1,0 +1,68 @@
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using MySqlConnector;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Velveria.Tests
+{
+    /// <summary>
+    /// The running site (scripts/start.sh): form posts, JSON answers, and the files and database it writes to.
+    /// </summary>
+    public static class Api
+    {
+        private static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:8080/") };
+
+        public static readonly string RunFolder = FindRunFolder();
+
+        // Posts the form and answers the JSON the action wrote.
+        public static JsonNode Post(string path, params (string Name, object Value)[] form)
+        {
+            return JsonNode.Parse(PostText(path, form));
+        }
+
+        public static string PostText(string path, params (string Name, object Value)[] form)
+        {
+            var content = new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Name, Convert.ToString(f.Value))));
+            HttpResponseMessage response = Http.PostAsync(path, content).Result;
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
+        public static string Get(string path)
+        {
+            return Http.GetStringAsync(path).Result;
+        }
+
+        // A new phone number, so that each test has its own accounts.
+        public static string NewPhone()
+        {
+            return "010" + Random.Shared.Next(10000000, 99999999);
+        }
+
+        // The last code that the SMS gateway stand-in sent to the phone.
+        public static string SmsCode(string phone)
+        {
+            string line = File.ReadAllLines(Path.Combine(RunFolder, "sms_outbox.txt")).Last(l => l.StartsWith(phone + "\t"));
+            return Regex.Match(line.Split('\t')[1], @"\d{5}").Value;
+        }
+
+        // Runs SQL on the site's database through the test's own connection.
+        public static object Sql(string sql)
+        {
+            using var connection = new MySqlConnection("Server=127.0.0.1;Port=3307;Database=velveria;User ID=velveria;Password=velveria;CharSet=utf8mb4");
+            connection.Open();
+            return new MySqlCommand(sql, connection).ExecuteScalar();
+        }
+
+        private static string FindRunFolder()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, ".run")))
+            {
+                dir = dir.Parent ?? throw new InvalidOperationException("no .run folder: start the site with scripts/start.sh");
+            }
+            return Path.Combine(dir.FullName, ".run");
+        }
+    }
+}
