@@ -330,7 +330,7 @@ SELECT u.u_idx, u.email, u.regdate, COALESCE(u.phone, '') AS phone, u.device_id,
        COALESCE(u.DeleteRequestDate, CAST('1900-01-01' AS DATETIME)) AS DeleteRequestDate,
        COALESCE(u.DeleteCompleteDate, CAST('1900-01-01' AS DATETIME)) AS DeleteCompleteDate,
        u.addr, u.birth_Year, u.birth_Month, u.birth_Day, u.sex, u.os_type, u.`min`, u.coin,
-       CAST(COALESCE(s.shop_idx, 0) AS INT) AS cafe_idx, COALESCE(s.shop_logo, '') AS cafe_logo,
+       COALESCE(s.shop_idx, 0) AS cafe_idx, COALESCE(s.shop_logo, '') AS cafe_logo,
        u.isNotice, u.isPush, u.isAutoExchangeCoin, u.isAutoCheckin
 FROM userinfo u
 LEFT JOIN shop_check c ON c.check_idx = (SELECT MAX(c2.check_idx) FROM shop_check c2 WHERE c2.u_idx = u.u_idx AND c2.check_out_date IS NULL)

@@ -40,6 +40,13 @@ namespace Velveria.Tests
             return "010" + Random.Shared.Next(10000000, 99999999);
         }
 
+        // A new temporary user made from a new device (App/Set_Userinfo_Tempuser_Insert); answers its u_idx.
+        public static int NewUser()
+        {
+            var answer = Post("App/Set_Userinfo_Tempuser_Insert", ("device_id", "device-" + Guid.NewGuid()), ("os_type", "android"));
+            return (int)answer["user"]["u_idx"];
+        }
+
         // The last code that the SMS gateway stand-in sent to the phone.
         public static string SmsCode(string phone)
         {
