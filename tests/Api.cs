@@ -47,6 +47,25 @@ namespace Velveria.Tests
             return (int)answer["user"]["u_idx"];
         }
 
+        public const string BeaconUuid = "E2C56DB5-DFFB-48D2-B060-D0F5A71096E0";
+
+        // The beacon (major, minor) of each shop in db/90_data.sql.
+        public static (string Major, string Minor) Beacon(int shop_idx)
+        {
+            return shop_idx switch { 1 => ("100", "1"), 2 => ("100", "2"), _ => ("200", "1") };
+        }
+
+        // A stay of the given minutes at the shop: check-in, its start moved back in the database, check-out.
+        // Answers the App/Set_Check_Out answer.
+        public static JsonNode Stay(int u_idx, int shop_idx, int minutes)
+        {
+            var beacon = Beacon(shop_idx);
+            var checkin = Post("App/Set_Check_Insert", ("u_idx", u_idx), ("beacon_uuid", BeaconUuid), ("Major", beacon.Major), ("Minor", beacon.Minor));
+            string key = (string)checkin["cardKey"];
+            Sql($"UPDATE shop_check SET check_in_date = check_in_date - INTERVAL {minutes} MINUTE, last_update_date = last_update_date - INTERVAL {minutes} MINUTE WHERE check_certkey = '{key}'");
+            return Post("App/Set_Check_Out", ("u_idx", u_idx), ("beacon_uuid", BeaconUuid), ("Major", beacon.Major), ("Minor", beacon.Minor), ("check_certkey", key));
+        }
+
         // The last code that the SMS gateway stand-in sent to the phone.
         public static string SmsCode(string phone)
         {
