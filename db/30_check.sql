@@ -1,40 +1,40 @@
 -- 체류: 비콘 체크인, 체류 업데이트, 체크아웃
 DELIMITER $$
 
--- 열린 체류에 마지막 업데이트 이후의 min 을 더한다 (가맹점 min, 회원 min, min 내역).
+-- 회원의 열린 체류(인증키)에 마지막 업데이트 이후의 min 을 더한다 (가맹점 min, 회원 min, min 내역).
 -- 그 가맹점의 첫 체류가 웰컴 min 에 이르면 웰컴 코인을 한 번 준다 (p_welcome = 'Y').
+-- 열린 체류가 아니면 p_check_idx 는 NULL.
 DROP PROCEDURE IF EXISTS sp_Check_AddMinute$$
-CREATE PROCEDURE sp_Check_AddMinute(IN p_check_idx INT, OUT p_welcome CHAR(1))
-BEGIN
-    DECLARE v_u_idx INT;
-    DECLARE v_shop_idx INT;
+CREATE PROCEDURE sp_Check_AddMinute(IN p_u_idx INT, IN p_check_certkey VARCHAR(64), OUT p_check_idx INT, OUT p_shop_idx INT, OUT p_welcome CHAR(1))
+proc: BEGIN
     DECLARE v_minute INT;
     DECLARE v_use_minute INT;
     DECLARE v_welcome_minute INT;
     DECLARE v_welcome_coin INT;
 
-    SELECT u_idx, shop_idx, TIMESTAMPDIFF(MINUTE, last_update_date, NOW())
-    INTO v_u_idx, v_shop_idx, v_minute
-    FROM shop_check WHERE check_idx = p_check_idx;
-    SET p_welcome = 'N';
+    SET p_check_idx = NULL, p_welcome = 'N';
+    SELECT check_idx, shop_idx, TIMESTAMPDIFF(MINUTE, last_update_date, NOW())
+    INTO p_check_idx, p_shop_idx, v_minute
+    FROM shop_check WHERE check_certkey = p_check_certkey AND u_idx = p_u_idx AND check_out_date IS NULL;
+    IF p_check_idx IS NULL THEN LEAVE proc; END IF;
 
-    INSERT IGNORE INTO user_min (u_idx, shop_idx) VALUES (v_u_idx, v_shop_idx);
+    INSERT IGNORE INTO user_min (u_idx, shop_idx) VALUES (p_u_idx, p_shop_idx);
     IF v_minute > 0 THEN
         UPDATE shop_check SET use_minute = use_minute + v_minute, last_update_date = last_update_date + INTERVAL v_minute MINUTE WHERE check_idx = p_check_idx;
-        UPDATE user_min SET `min` = `min` + v_minute WHERE u_idx = v_u_idx AND shop_idx = v_shop_idx;
-        UPDATE userinfo SET `min` = `min` + v_minute WHERE u_idx = v_u_idx;
-        INSERT INTO history_min (u_idx, shop_idx, `min`, kind) VALUES (v_u_idx, v_shop_idx, v_minute, 'stay');
+        UPDATE user_min SET `min` = `min` + v_minute WHERE u_idx = p_u_idx AND shop_idx = p_shop_idx;
+        UPDATE userinfo SET `min` = `min` + v_minute WHERE u_idx = p_u_idx;
+        INSERT INTO history_min (u_idx, shop_idx, `min`, kind) VALUES (p_u_idx, p_shop_idx, v_minute, 'stay');
     END IF;
 
-    SELECT welcome_minute, welcome_coin INTO v_welcome_minute, v_welcome_coin FROM shop WHERE shop_idx = v_shop_idx;
+    SELECT welcome_minute, welcome_coin INTO v_welcome_minute, v_welcome_coin FROM shop WHERE shop_idx = p_shop_idx;
     SET v_use_minute = (SELECT use_minute FROM shop_check WHERE check_idx = p_check_idx);
     IF v_welcome_coin > 0 AND v_use_minute >= v_welcome_minute
-        AND NOT EXISTS (SELECT 1 FROM shop_check WHERE u_idx = v_u_idx AND shop_idx = v_shop_idx AND check_idx < p_check_idx)
-        AND EXISTS (SELECT 1 FROM user_min WHERE u_idx = v_u_idx AND shop_idx = v_shop_idx AND welcome_yn = 'N') THEN
-        UPDATE user_min SET welcome_yn = 'Y', acc_coin = acc_coin + v_welcome_coin WHERE u_idx = v_u_idx AND shop_idx = v_shop_idx;
-        UPDATE userinfo SET coin = coin + v_welcome_coin WHERE u_idx = v_u_idx;
+        AND NOT EXISTS (SELECT 1 FROM shop_check WHERE u_idx = p_u_idx AND shop_idx = p_shop_idx AND check_idx < p_check_idx)
+        AND EXISTS (SELECT 1 FROM user_min WHERE u_idx = p_u_idx AND shop_idx = p_shop_idx AND welcome_yn = 'N') THEN
+        UPDATE user_min SET welcome_yn = 'Y', acc_coin = acc_coin + v_welcome_coin WHERE u_idx = p_u_idx AND shop_idx = p_shop_idx;
+        UPDATE userinfo SET coin = coin + v_welcome_coin WHERE u_idx = p_u_idx;
         UPDATE shop_check SET add_coin = add_coin + v_welcome_coin WHERE check_idx = p_check_idx;
-        INSERT INTO history_coin (u_idx, shop_idx, coin, kind) VALUES (v_u_idx, v_shop_idx, v_welcome_coin, 'welcome');
+        INSERT INTO history_coin (u_idx, shop_idx, coin, kind) VALUES (p_u_idx, p_shop_idx, v_welcome_coin, 'welcome');
         SET p_welcome = 'Y';
     END IF;
 END$$
@@ -83,13 +83,10 @@ proc: BEGIN
     DECLARE v_check_idx INT;
     DECLARE v_shop_idx INT;
 
-    SELECT check_idx, shop_idx INTO v_check_idx, v_shop_idx FROM shop_check
-    WHERE check_certkey = p_check_certkey AND u_idx = p_u_idx AND check_out_date IS NULL;
+    CALL sp_Check_AddMinute(p_u_idx, p_check_certkey, v_check_idx, v_shop_idx, p_welcomeMsgYn);
     IF v_check_idx IS NULL THEN
         SET p_result = -70002, p_message = '열린 체크인이 아님'; LEAVE proc;
     END IF;
-
-    CALL sp_Check_AddMinute(v_check_idx, p_welcomeMsgYn);
 
     SELECT shop_name, welcome_minute, welcome_coin INTO p_cafeName, p_welcomeMinute, p_welcomeAddCoin FROM shop WHERE shop_idx = v_shop_idx;
     SELECT email, coin INTO p_email, p_coin FROM userinfo WHERE u_idx = p_u_idx;
@@ -112,13 +109,10 @@ proc: BEGIN
     DECLARE v_total_coin INT;
     DECLARE v_exchange_result INT;
 
-    SELECT check_idx, shop_idx INTO v_check_idx, v_shop_idx FROM shop_check
-    WHERE check_certkey = p_check_certkey AND u_idx = p_u_idx AND check_out_date IS NULL;
+    CALL sp_Check_AddMinute(p_u_idx, p_check_certkey, v_check_idx, v_shop_idx, v_welcome);
     IF v_check_idx IS NULL THEN
         SET p_result = -70002, p_message = '열린 체크인이 아님'; LEAVE proc;
     END IF;
-
-    CALL sp_Check_AddMinute(v_check_idx, v_welcome);
     UPDATE shop_check SET check_out_date = NOW() WHERE check_idx = v_check_idx;
     SET p_useMinute = (SELECT use_minute FROM shop_check WHERE check_idx = v_check_idx);
 

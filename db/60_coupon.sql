@@ -10,11 +10,11 @@ BEGIN
     DECLARE v_coin INT;
     DECLARE v_lat DOUBLE;
     DECLARE v_lon DOUBLE;
-    DECLARE v_page INT;
+    DECLARE v_offset INT;
     SET v_coin = COALESCE((SELECT coin FROM userinfo WHERE u_idx = p_u_idx), 0);
     SET v_lat = CAST(COALESCE(NULLIF(p_latitude, ''), '0') AS DOUBLE);
     SET v_lon = CAST(COALESCE(NULLIF(p_longitude, ''), '0') AS DOUBLE);
-    SET v_page = GREATEST(COALESCE(p_page, 1), 1);
+    SET v_offset = (GREATEST(COALESCE(p_page, 1), 1) - 1) * 10;
 
     DROP TEMPORARY TABLE IF EXISTS tmp_coupon_list;
     CREATE TEMPORARY TABLE tmp_coupon_list AS
@@ -38,7 +38,7 @@ BEGIN
     ORDER BY CASE WHEN p_sort = 'coin' THEN coupon_coin ELSE 0 END,
              CASE WHEN p_sort = 'new' THEN regdate END DESC,
              distance, coupon_master_idx DESC
-    LIMIT 10 OFFSET (v_page - 1) * 10;
+    LIMIT 10 OFFSET v_offset;
 
     DROP TEMPORARY TABLE tmp_coupon_list;
 END$$
@@ -153,8 +153,8 @@ END$$
 DROP PROCEDURE IF EXISTS Usp_Web_Get_MyCoupon_List$$
 CREATE PROCEDURE Usp_Web_Get_MyCoupon_List(IN p_u_idx INT, IN p_category VARCHAR(20), IN p_page INT, OUT p_totalpage INT)
 BEGIN
-    DECLARE v_page INT;
-    SET v_page = GREATEST(COALESCE(p_page, 1), 1);
+    DECLARE v_offset INT;
+    SET v_offset = (GREATEST(COALESCE(p_page, 1), 1) - 1) * 10;
     SET p_totalpage = (SELECT CEIL(COUNT(*) / 10) FROM coupon c JOIN coupon_master m ON m.coupon_master_idx = c.coupon_master_idx
                        WHERE c.u_idx = p_u_idx AND c.del_yn = 'N'
                          AND (COALESCE(p_category, '') = '' OR m.coupon_category = p_category));
@@ -168,7 +168,7 @@ BEGIN
     WHERE c.u_idx = p_u_idx AND c.del_yn = 'N'
       AND (COALESCE(p_category, '') = '' OR m.coupon_category = p_category)
     ORDER BY usable DESC, c.coupon_idx DESC
-    LIMIT 10 OFFSET (v_page - 1) * 10;
+    LIMIT 10 OFFSET v_offset;
 END$$
 
 -- 마이쿠폰 삭제: 사용했거나 만료된 쿠폰을 목록에서 지운다
@@ -184,8 +184,8 @@ END$$
 DROP PROCEDURE IF EXISTS Usp_Web_Get_History_Coupon_List$$
 CREATE PROCEDURE Usp_Web_Get_History_Coupon_List(IN p_u_idx INT, IN p_page INT, OUT p_totalpage INT)
 BEGIN
-    DECLARE v_page INT;
-    SET v_page = GREATEST(COALESCE(p_page, 1), 1);
+    DECLARE v_offset INT;
+    SET v_offset = (GREATEST(COALESCE(p_page, 1), 1) - 1) * 10;
     SET p_totalpage = (SELECT CEIL(COUNT(*) / 10) FROM history_coupon WHERE u_idx = p_u_idx AND del_yn = 'N');
     SELECT h.history_idx, h.kind, h.regdate, h.coupon_idx, c.coupon_master_idx, c.shop_idx, s.shop_name,
            m.coupon_title, m.coupon_category, m.coupon_coin
@@ -195,7 +195,7 @@ BEGIN
     JOIN shop s ON s.shop_idx = c.shop_idx
     WHERE h.u_idx = p_u_idx AND h.del_yn = 'N'
     ORDER BY h.history_idx DESC
-    LIMIT 10 OFFSET (v_page - 1) * 10;
+    LIMIT 10 OFFSET v_offset;
 END$$
 
 -- 쿠폰 내역 삭제 (history_idx: 콤마 구분). -70012 빈 목록
