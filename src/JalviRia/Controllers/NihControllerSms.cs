@@ -57,6 +57,7 @@ namespace web.velveria.co.kr.Controllers
                 Stream dataStream = serverResponse.GetResponseStream();
                 StreamReader reader = new StreamReader(dataStream, System.Text.Encoding.Default);
                 responsedata = reader.ReadToEnd();
+                serverResponse.Close();
 
                 SmsModel.ResultCode = SmsResult(responsedata);
             }

@@ -800,6 +800,7 @@ namespace web.velveria.co.kr.Controllers
                     int result = user.Usp_Web_Set_Userinfo_Tempuser_Join(model.u_idx, model.pwd, model.phone, model.birth_year, model.birth_month, model.birth_day, model.email, model.sex, model.addr, model.device_id, model.app_id, model.os_type);
                     if (result != 1)
                     {
+                        tempDic.Add("ResultCode", result);
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
                         new LogDac().Usp_Web_Log_insert(result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
