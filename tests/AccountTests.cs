@@ -8,20 +8,10 @@ namespace Velveria.Tests
     // Temporary password by mail, my-wallet account changes, address lookup (issue 5).
     public class AccountTests
     {
-        private static (int Idx, string Code) Confirmed(string action, string phone)
-        {
-            int idx = (int)Api.Post("User/" + action, ("auth_phone", phone))[0]["auth_idx"];
-            string code = Api.SmsCode(phone);
-            Assert.Equal(1, (int)Api.Post("User/Set_Auth_CheckProcess", ("auth_idx", idx), ("auth_phone", phone), ("auth_num", code))[0]["ResultCode"]);
-            return (idx, code);
-        }
-
         // A member with the phone and password; answers its u_idx and a confirmed login code for later logins.
         private static (int U_idx, (int Idx, string Code) Auth) Member(string phone, string pwd)
         {
-            var join = Confirmed("send_sms_for_join", phone);
-            var answer = Api.Post("User/Set_Userinfo_Insert", ("pwd", pwd), ("pwd2", pwd), ("phone", phone), ("auth_idx", join.Idx), ("auth_num", join.Code))[0];
-            return ((int)answer["u_idx"], Confirmed("send_sms_for_login", phone));
+            return (Api.Member(phone, pwd), Api.Confirmed("send_sms_for_login", phone));
         }
 
         private static int Login(string phone, string pwd, (int Idx, string Code) auth)
@@ -34,7 +24,7 @@ namespace Velveria.Tests
         {
             string phone = Api.NewPhone(), to = Guid.NewGuid().ToString("N") + "@mail.example";
             var member = Member(phone, "old-pw");
-            var auth = Confirmed("send_sms_for_password", phone);
+            var auth = Api.Confirmed("send_sms_for_password", phone);
             (string, object)[] form = { ("auth_phone", phone), ("auth_idx", auth.Idx), ("auth_num", auth.Code), ("userMail", to) };
 
             Assert.Equal(-30000, (int)Api.Post("User/Set_Userinfo_TempPassword_update", ("auth_phone", phone), ("auth_idx", auth.Idx), ("auth_num", "00000"), ("userMail", to))[0]["ResultCode"]);

@@ -47,6 +47,26 @@ namespace Velveria.Tests
             return (int)answer["user"]["u_idx"];
         }
 
+        // Asks for a code with the send_sms action and confirms it; answers (auth_idx, code).
+        public static (int Idx, string Code) Confirmed(string action, string phone)
+        {
+            var sent = Post("User/" + action, ("auth_phone", phone))[0];
+            string code = SmsCode(phone);
+            var check = Post("User/Set_Auth_CheckProcess", ("auth_idx", sent["auth_idx"]), ("auth_type", "1"), ("auth_phone", phone), ("auth_num", code));
+            Assert.Equal(1, (int)check[0]["ResultCode"]);
+            return ((int)sent["auth_idx"], code);
+        }
+
+        // A member signed up through SMS authentication and User/Set_Userinfo_Insert; answers its u_idx.
+        public static int Member(string phone, string pwd)
+        {
+            var auth = Confirmed("send_sms_for_join", phone);
+            var answer = Post("User/Set_Userinfo_Insert", ("pwd", pwd), ("pwd2", pwd), ("phone", phone), ("sex", "M"), ("birth_year", "1990"),
+                ("device_id", "dev-" + phone), ("os_type", "android"), ("auth_idx", auth.Idx), ("auth_num", auth.Code))[0];
+            Assert.Equal(1, (int)answer["ResultCode"]);
+            return (int)answer["u_idx"];
+        }
+
         public const string BeaconUuid = "E2C56DB5-DFFB-48D2-B060-D0F5A71096E0";
 
         // The beacon (major, minor) of each shop in db/90_data.sql.

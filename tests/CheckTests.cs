@@ -24,9 +24,9 @@ namespace Velveria.Tests
         }
 
         [Fact]
-        public void Stay_earns_its_minutes_from_check_in_to_check_out()
+        public void Stay_of_a_member_earns_its_minutes_from_check_in_to_check_out()
         {
-            int user = Api.NewUser();
+            int user = Api.Member(Api.NewPhone(), "pw");
 
             var checkin = Check("Set_Check_Insert", user, 3);
             string key = (string)checkin["cardKey"];

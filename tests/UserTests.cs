@@ -6,28 +6,9 @@ namespace Velveria.Tests
     // Users and SMS authentication (issue 4): codes come from the SMS gateway stand-in's outbox.
     public class UserTests
     {
-        // Asks for a code with the send_sms action and confirms it; answers (auth_idx, code).
-        private static (int Idx, string Code) Confirmed(string action, string phone)
-        {
-            var sent = Api.Post("User/" + action, ("auth_phone", phone))[0];
-            string code = Api.SmsCode(phone);
-            var check = Api.Post("User/Set_Auth_CheckProcess", ("auth_idx", sent["auth_idx"]), ("auth_type", "1"), ("auth_phone", phone), ("auth_num", code));
-            Assert.Equal(1, (int)check[0]["ResultCode"]);
-            return ((int)sent["auth_idx"], code);
-        }
-
-        private static int Join(string phone, string pwd)
-        {
-            var auth = Confirmed("send_sms_for_join", phone);
-            var answer = Api.Post("User/Set_Userinfo_Insert", ("pwd", pwd), ("pwd2", pwd), ("phone", phone), ("sex", "M"), ("birth_year", "1990"),
-                ("device_id", "dev-" + phone), ("os_type", "android"), ("auth_idx", auth.Idx), ("auth_num", auth.Code))[0];
-            Assert.Equal(1, (int)answer["ResultCode"]);
-            return (int)answer["u_idx"];
-        }
-
         private static JsonNode Login(string phone, string pwd, string new_phone = "")
         {
-            var auth = Confirmed("send_sms_for_login", phone);
+            var auth = Api.Confirmed("send_sms_for_login", phone);
             return Api.Post("User/Set_Userinfo_Login", ("pwd", pwd), ("phone", phone), ("new_phone", new_phone), ("device_id", "dev-login"),
                 ("os_type", "ios"), ("auth_idx", auth.Idx), ("auth_num", auth.Code))[0];
         }
@@ -38,7 +19,7 @@ namespace Velveria.Tests
         public void Sign_up_from_sms_to_Get_Userinfo_shows_the_member_and_no_clear_password()
         {
             string phone = Api.NewPhone();
-            int u_idx = Join(phone, "secret-1");
+            int u_idx = Api.Member(phone, "secret-1");
 
             var row = Api.Post("User/Get_Userinfo", ("u_idx", u_idx))[0]["ResultData"][0];
             Assert.Equal(phone, (string)row["phone"]);
@@ -51,7 +32,7 @@ namespace Velveria.Tests
         public void Login_needs_the_password_and_moves_the_account_to_new_phone()
         {
             string phone = Api.NewPhone(), newPhone = Api.NewPhone();
-            int u_idx = Join(phone, "pw");
+            int u_idx = Api.Member(phone, "pw");
 
             Assert.Equal(-60002, (int)Login(phone, "wrong")["ResultCode"]);
             Assert.Equal(-60001, (int)Login(Api.NewPhone(), "pw")["ResultCode"]);
@@ -71,7 +52,7 @@ namespace Velveria.Tests
             Assert.Equal(1, (int)temp["Otype"]);
             Assert.Equal(2, (int)Api.Post("App/Set_Userinfo_Tempuser_Insert", ("device_id", device), ("os_type", "android"))["Otype"]);
 
-            var auth = Confirmed("send_sms_for_join", phone);
+            var auth = Api.Confirmed("send_sms_for_join", phone);
             (string, object)[] form = { ("u_idx", u_idx), ("pwd", "pw"), ("pwd2", "pw"), ("phone", phone), ("sex", "F"), ("auth_idx", auth.Idx), ("auth_num", auth.Code) };
             var joined = Api.Post("User/Set_Userinfo_Tempuser_Join", form)[0];
 
@@ -87,9 +68,9 @@ namespace Velveria.Tests
         public void Transfer_hands_the_device_to_the_member_whose_u_idx_comes_back()
         {
             string phone = Api.NewPhone(), device = "device-" + Guid.NewGuid();
-            int member = Join(phone, "pw");
+            int member = Api.Member(phone, "pw");
             int temp = (int)Api.Post("App/Set_Userinfo_Tempuser_Insert", ("device_id", device), ("os_type", "ios"))["user"]["u_idx"];
-            var auth = Confirmed("send_sms_for_login", phone);
+            var auth = Api.Confirmed("send_sms_for_login", phone);
             JsonNode Transfer(string pwd) => Api.Post("User/Set_Userinfo_Tempuser_Transfer", ("u_idx", temp), ("pwd", pwd), ("phone", phone),
                 ("device_id", device), ("os_type", "ios"), ("auth_idx", auth.Idx), ("auth_num", auth.Code))[0];
 
@@ -121,8 +102,8 @@ namespace Velveria.Tests
         public void Hold_needs_a_confirmed_code_and_then_login_is_refused()
         {
             string phone = Api.NewPhone();
-            Join(phone, "pw");
-            var auth = Confirmed("send_sms_for_login", phone);
+            Api.Member(phone, "pw");
+            var auth = Api.Confirmed("send_sms_for_login", phone);
 
             Assert.Equal(-30000, (int)Api.Post("User/Set_Userinfo_Hold", ("phone", phone), ("auth_idx", auth.Idx), ("auth_num", "00000"))[0]["ResultCode"]);
             Assert.Equal(1, (int)Api.Post("User/Set_Userinfo_Hold", ("phone", phone), ("auth_idx", auth.Idx), ("auth_num", auth.Code))[0]["ResultCode"]);
@@ -189,7 +170,7 @@ namespace Velveria.Tests
         public void A_members_phone_is_refused_for_sign_up()
         {
             string phone = Api.NewPhone();
-            Join(phone, "pw");
+            Api.Member(phone, "pw");
 
             Assert.Equal(-40002, (int)Api.Post("User/send_sms_for_join", ("auth_phone", phone))[0]["ResultCode"]);
         }
