@@ -324,6 +324,14 @@ BEGIN
     RETURN 6371 * 2 * ASIN(SQRT(POWER(SIN(RADIANS(lat2 - lat1) / 2), 2)
         + COS(RADIANS(lat1)) * COS(RADIANS(lat2)) * POWER(SIN(RADIANS(lon2 - lon1) / 2), 2)));
 END$$
+
+-- 위치 문자열 -> 좌표 (없거나 0, 숫자가 아니면 NULL)
+CREATE FUNCTION fn_position(p_value VARCHAR(30)) RETURNS DOUBLE DETERMINISTIC
+BEGIN
+    DECLARE v VARCHAR(30) DEFAULT TRIM(COALESCE(p_value, ''));
+    IF v NOT REGEXP '^-?[0-9]+(\\.[0-9]+)?$' THEN RETURN NULL; END IF;
+    RETURN NULLIF(CAST(v AS DOUBLE), 0);
+END$$
 DELIMITER ;
 
 -- 회원 정보 (AppController.GetUserInfoViewModel 이 읽는 열, 열린 체크인의 가맹점)

@@ -12,8 +12,8 @@ BEGIN
     DECLARE v_lon DOUBLE;
     DECLARE v_offset INT;
     SET v_coin = COALESCE((SELECT coin FROM userinfo WHERE u_idx = p_u_idx), 0);
-    SET v_lat = CAST(COALESCE(NULLIF(p_latitude, ''), '0') AS DOUBLE);
-    SET v_lon = CAST(COALESCE(NULLIF(p_longitude, ''), '0') AS DOUBLE);
+    SET v_lat = fn_position(p_latitude);
+    SET v_lon = fn_position(p_longitude);
     SET v_offset = (GREATEST(COALESCE(p_page, 1), 1) - 1) * 10;
 
     DROP TEMPORARY TABLE IF EXISTS tmp_coupon_list;
@@ -21,7 +21,7 @@ BEGIN
     SELECT m.coupon_master_idx, m.shop_idx, s.shop_name, s.shop_logo, m.coupon_title, m.coupon_category, m.coupon_contents,
            m.coupon_image, m.coupon_coin, m.start_date, m.end_date, m.valid_days, m.total_count,
            CAST(m.total_count - m.issued_count AS SIGNED) AS remain_count, m.regdate,
-           ROUND(fn_distance(v_lat, v_lon, s.latitude, s.longitude), 2) AS distance,
+           COALESCE(ROUND(fn_distance(v_lat, v_lon, s.latitude, s.longitude), 2), 0) AS distance,
            CASE WHEN v_coin >= m.coupon_coin AND m.issued_count < m.total_count
                      AND NOW() BETWEEN m.start_date AND m.end_date THEN 'Y' ELSE 'N' END AS available
     FROM coupon_master m

@@ -44,7 +44,7 @@ namespace Velveria.Tests
 
             Api.Get(path);
 
-            string mail = Assert.Single(Directory.GetFiles(folder).Where(f => !before.Contains(f)));
+            string mail = Assert.Single(Directory.GetFiles(folder), f => !before.Contains(f));
             Assert.Contains("To: " + to, File.ReadAllText(mail));
         }
     }
