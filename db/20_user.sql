@@ -167,27 +167,14 @@ DROP PROCEDURE IF EXISTS Usp_Web_Set_Userinfo_Tempuser_Transfer$$
 CREATE PROCEDURE Usp_Web_Set_Userinfo_Tempuser_Transfer(IN p_u_idx INT, IN p_pwd VARCHAR(100), IN p_phone VARCHAR(20), IN p_new_phone VARCHAR(20),
     IN p_device_id VARCHAR(200), IN p_app_id VARCHAR(500), IN p_os_type VARCHAR(10), OUT p_u_idx_out INT, OUT p_result INT)
 proc: BEGIN
-    DECLARE v_member INT;
     DECLARE v_temp_status INT;
     DECLARE v_device VARCHAR(200);
-    DECLARE v_ok INT;
-    DECLARE v_status INT;
     SELECT u_status, device_id INTO v_temp_status, v_device FROM userinfo WHERE u_idx = p_u_idx;
-    SELECT u_idx, pwd_hash = SHA2(CONCAT(pwd_salt, p_pwd), 256), u_status INTO v_member, v_ok, v_status
-    FROM userinfo WHERE phone = p_phone AND u_status <> 0 ORDER BY u_idx DESC LIMIT 1;
     SET p_u_idx_out = 0;
-    IF v_temp_status IS NULL OR v_member IS NULL THEN SET p_result = -60001; LEAVE proc; END IF;
+    IF v_temp_status IS NULL THEN SET p_result = -60001; LEAVE proc; END IF;
     IF v_temp_status <> 0 THEN SET p_result = -60005; LEAVE proc; END IF;
-    IF NOT COALESCE(v_ok, 0) THEN SET p_result = -60002; LEAVE proc; END IF;
-    IF v_status <> 1 THEN SET p_result = -60004; LEAVE proc; END IF;
-    IF COALESCE(p_new_phone, '') <> '' AND p_new_phone <> p_phone THEN
-        IF EXISTS (SELECT 1 FROM userinfo WHERE phone = p_new_phone AND u_status <> 0) THEN SET p_result = -60003; LEAVE proc; END IF;
-        UPDATE userinfo SET phone = p_new_phone WHERE u_idx = v_member;
-    END IF;
-    UPDATE userinfo SET device_id = COALESCE(NULLIF(p_device_id, ''), v_device), app_id = COALESCE(p_app_id, app_id),
-        os_type = COALESCE(NULLIF(p_os_type, ''), os_type)
-    WHERE u_idx = v_member;
-    SET p_u_idx_out = v_member, p_result = 1;
+    -- 회원 로그인과 같은 규칙으로 기기를 회원에게 넘긴다
+    CALL Usp_Web_Set_Userinfo_Login(p_pwd, p_phone, p_new_phone, COALESCE(NULLIF(p_device_id, ''), v_device), p_app_id, p_os_type, p_u_idx_out, p_result);
 END$$
 
 -- 푸시 app_id 변경
