@@ -29,6 +29,16 @@ BEGIN
     SELECT * FROM v_userinfo WHERE u_idx = p_u_idx_out;
 END$$
 
+-- 전화번호를 지금부터 1시간 차단하고 그 끝 시각을 돌려준다
+DROP PROCEDURE IF EXISTS sp_Auth_Block$$
+CREATE PROCEDURE sp_Auth_Block(IN p_auth_phone VARCHAR(20), OUT p_block_endDate VARCHAR(20))
+BEGIN
+    DECLARE v_block DATETIME DEFAULT NOW() + INTERVAL 1 HOUR;
+    INSERT INTO auth_block (auth_phone, block_endDate) VALUES (p_auth_phone, v_block)
+        ON DUPLICATE KEY UPDATE block_endDate = v_block;
+    SET p_block_endDate = DATE_FORMAT(v_block, '%Y-%m-%d %H:%i:%s');
+END$$
+
 -- SMS 인증번호 등록. 하루 5번까지 (차단이 끝난 뒤부터 다시 센다), 6번째 요청은 전화번호를 1시간 차단하고 -50001
 DROP PROCEDURE IF EXISTS Usp_Web_Set_Auth_Insert$$
 CREATE PROCEDURE Usp_Web_Set_Auth_Insert(IN p_auth_type INT, IN p_auth_phone VARCHAR(20), IN p_auth_num VARCHAR(10),
@@ -45,10 +55,8 @@ proc: BEGIN
     SET p_auth_count = (SELECT COUNT(*) FROM auth WHERE auth_phone = p_auth_phone
                         AND regdate > GREATEST(NOW() - INTERVAL 1 DAY, COALESCE(v_block, '1900-01-01'))) + 1;
     IF p_auth_count > 5 THEN
-        SET v_block = NOW() + INTERVAL 1 HOUR;
-        INSERT INTO auth_block (auth_phone, block_endDate) VALUES (p_auth_phone, v_block)
-            ON DUPLICATE KEY UPDATE block_endDate = v_block;
-        SET p_block_endDate = DATE_FORMAT(v_block, '%Y-%m-%d %H:%i:%s'), p_result = -50001;
+        CALL sp_Auth_Block(p_auth_phone, p_block_endDate);
+        SET p_result = -50001;
         LEAVE proc;
     END IF;
     INSERT INTO auth (auth_type, auth_phone, auth_num, auth_count) VALUES (p_auth_type, p_auth_phone, p_auth_num, p_auth_count);
@@ -76,10 +84,8 @@ proc: BEGIN
         SET p_auth_count = p_auth_count + 1;
         UPDATE auth SET fail_count = p_auth_count WHERE auth_idx = p_auth_idx;
         IF p_auth_count > 5 THEN
-            SET v_block = NOW() + INTERVAL 1 HOUR;
-            INSERT INTO auth_block (auth_phone, block_endDate) VALUES (p_auth_phone, v_block)
-                ON DUPLICATE KEY UPDATE block_endDate = v_block;
-            SET p_block_endDate = DATE_FORMAT(v_block, '%Y-%m-%d %H:%i:%s'), p_result = -50001;
+            CALL sp_Auth_Block(p_auth_phone, p_block_endDate);
+            SET p_result = -50001;
         ELSE
             SET p_result = -50010;
         END IF;
@@ -235,15 +241,23 @@ proc: BEGIN
     SET p_result = 1;
 END$$
 
+-- 회원(임시회원 아닌)의 비밀번호 확인: 1, -60001 회원 없음, -60002 비밀번호 불일치
+DROP FUNCTION IF EXISTS fn_user_password$$
+CREATE FUNCTION fn_user_password(p_u_idx INT, p_pwd VARCHAR(100)) RETURNS INT NOT DETERMINISTIC READS SQL DATA
+BEGIN
+    DECLARE v_ok INT;
+    IF NOT EXISTS (SELECT 1 FROM userinfo WHERE u_idx = p_u_idx AND u_status <> 0) THEN RETURN -60001; END IF;
+    SET v_ok = (SELECT pwd_hash = SHA2(CONCAT(pwd_salt, p_pwd), 256) FROM userinfo WHERE u_idx = p_u_idx);
+    RETURN IF(COALESCE(v_ok, 0), 1, -60002);
+END$$
+
 -- 비밀번호 변경 (이전 비밀번호가 맞아야 한다)
 DROP PROCEDURE IF EXISTS Usp_Web_Set_Userinfo_Password_update$$
 CREATE PROCEDURE Usp_Web_Set_Userinfo_Password_update(IN p_u_idx INT, IN p_pwd VARCHAR(100), IN p_newPwd VARCHAR(100), OUT p_result INT)
 proc: BEGIN
-    DECLARE v_ok INT;
     DECLARE v_salt CHAR(32) DEFAULT MD5(UUID());
-    SET v_ok = (SELECT pwd_hash = SHA2(CONCAT(pwd_salt, p_pwd), 256) FROM userinfo WHERE u_idx = p_u_idx AND u_status <> 0);
-    IF v_ok IS NULL AND NOT EXISTS (SELECT 1 FROM userinfo WHERE u_idx = p_u_idx AND u_status <> 0) THEN SET p_result = -60001; LEAVE proc; END IF;
-    IF NOT COALESCE(v_ok, 0) THEN SET p_result = -60002; LEAVE proc; END IF;
+    SET p_result = fn_user_password(p_u_idx, p_pwd);
+    IF p_result <> 1 THEN LEAVE proc; END IF;
     UPDATE userinfo SET pwd_salt = v_salt, pwd_hash = SHA2(CONCAT(v_salt, p_newPwd), 256) WHERE u_idx = p_u_idx;
     SET p_result = 1;
 END$$
@@ -263,11 +277,9 @@ END$$
 DROP PROCEDURE IF EXISTS Usp_Web_Set_User_Leave$$
 CREATE PROCEDURE Usp_Web_Set_User_Leave(IN p_u_idx INT, IN p_pwd VARCHAR(100), OUT p_deleteDate VARCHAR(20), OUT p_result INT)
 proc: BEGIN
-    DECLARE v_ok INT;
     SET p_deleteDate = '';
-    SET v_ok = (SELECT pwd_hash = SHA2(CONCAT(pwd_salt, p_pwd), 256) FROM userinfo WHERE u_idx = p_u_idx AND u_status <> 0);
-    IF v_ok IS NULL AND NOT EXISTS (SELECT 1 FROM userinfo WHERE u_idx = p_u_idx AND u_status <> 0) THEN SET p_result = -60001; LEAVE proc; END IF;
-    IF NOT COALESCE(v_ok, 0) THEN SET p_result = -60002; LEAVE proc; END IF;
+    SET p_result = fn_user_password(p_u_idx, p_pwd);
+    IF p_result <> 1 THEN LEAVE proc; END IF;
     UPDATE userinfo SET u_status = 2, DeleteRequestDate = COALESCE(DeleteRequestDate, NOW()),
         DeleteCompleteDate = COALESCE(DeleteCompleteDate, NOW() + INTERVAL 7 DAY)
     WHERE u_idx = p_u_idx;

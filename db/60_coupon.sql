@@ -103,15 +103,22 @@ proc: BEGIN
     SET p_result = 1;
 END$$
 
--- 쿠폰 사용 공통: 회원 자신의 쓰지 않은, 만료되지 않은 그 가맹점 쿠폰을 사용 처리하고 그 행을 돌려준다.
+-- 회원 자신의, 쓰지 않은, 지우지 않은, 만료되지 않은 그 가맹점 쿠폰인지
+DROP FUNCTION IF EXISTS fn_coupon_usable$$
+CREATE FUNCTION fn_coupon_usable(p_coupon_idx INT, p_u_idx INT, p_shop_idx INT) RETURNS INT NOT DETERMINISTIC READS SQL DATA
+BEGIN
+    RETURN EXISTS (SELECT 1 FROM coupon WHERE coupon_idx = p_coupon_idx AND u_idx = p_u_idx AND shop_idx = p_shop_idx
+                   AND use_yn = 'N' AND del_yn = 'N' AND expire_date >= NOW());
+END$$
+
+-- 쿠폰 사용 공통: 쓸 수 있는 쿠폰(fn_coupon_usable)을 사용 처리하고 그 행을 돌려준다.
 -- -70007 사용할 수 없는 쿠폰 (호출하는 쪽이 가맹점 확인을 마친 뒤 부른다)
 DROP PROCEDURE IF EXISTS Usp_Coupon_Use$$
 CREATE PROCEDURE Usp_Coupon_Use(IN p_u_idx INT, IN p_coupon_idx INT, IN p_shop_idx INT, OUT p_result INT)
 proc: BEGIN
     START TRANSACTION;
     UPDATE coupon SET use_yn = 'Y', use_date = NOW()
-    WHERE coupon_idx = p_coupon_idx AND u_idx = p_u_idx AND shop_idx = p_shop_idx
-      AND use_yn = 'N' AND del_yn = 'N' AND expire_date >= NOW();
+    WHERE coupon_idx = p_coupon_idx AND fn_coupon_usable(p_coupon_idx, p_u_idx, p_shop_idx);
     IF ROW_COUNT() = 0 THEN ROLLBACK; SET p_result = -70007; LEAVE proc; END IF;
     INSERT INTO history_coupon (u_idx, coupon_idx, kind) VALUES (p_u_idx, p_coupon_idx, 'use');
     COMMIT;
@@ -123,10 +130,7 @@ END$$
 DROP PROCEDURE IF EXISTS Usp_Web_Set_Coupon_Use_Password$$
 CREATE PROCEDURE Usp_Web_Set_Coupon_Use_Password(IN p_u_idx INT, IN p_coupon_idx INT, IN p_shop_idx INT, IN p_pwd VARCHAR(100), OUT p_result INT)
 proc: BEGIN
-    IF NOT EXISTS (SELECT 1 FROM coupon WHERE coupon_idx = p_coupon_idx AND u_idx = p_u_idx AND shop_idx = p_shop_idx
-                   AND use_yn = 'N' AND del_yn = 'N' AND expire_date >= NOW()) THEN
-        SET p_result = -70007; LEAVE proc;
-    END IF;
+    IF NOT fn_coupon_usable(p_coupon_idx, p_u_idx, p_shop_idx) THEN SET p_result = -70007; LEAVE proc; END IF;
     IF NOT EXISTS (SELECT 1 FROM shop WHERE shop_idx = p_shop_idx AND shop_pwd = SHA2(COALESCE(p_pwd, ''), 256)) THEN
         SET p_result = -70005; LEAVE proc;
     END IF;
@@ -138,10 +142,7 @@ DROP PROCEDURE IF EXISTS Usp_Web_Set_Coupon_Use_Beacon$$
 CREATE PROCEDURE Usp_Web_Set_Coupon_Use_Beacon(IN p_u_idx INT, IN p_coupon_idx INT, IN p_shop_idx INT,
     IN p_beacon_uuid VARCHAR(50), IN p_beacon_major VARCHAR(10), IN p_beacon_minor VARCHAR(10), OUT p_result INT)
 proc: BEGIN
-    IF NOT EXISTS (SELECT 1 FROM coupon WHERE coupon_idx = p_coupon_idx AND u_idx = p_u_idx AND shop_idx = p_shop_idx
-                   AND use_yn = 'N' AND del_yn = 'N' AND expire_date >= NOW()) THEN
-        SET p_result = -70007; LEAVE proc;
-    END IF;
+    IF NOT fn_coupon_usable(p_coupon_idx, p_u_idx, p_shop_idx) THEN SET p_result = -70007; LEAVE proc; END IF;
     IF NOT EXISTS (SELECT 1 FROM beacon WHERE shop_idx = p_shop_idx AND beacon_uuid = p_beacon_uuid
                    AND major = p_beacon_major AND minor = p_beacon_minor) THEN
         SET p_result = -70001; LEAVE proc;
