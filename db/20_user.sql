@@ -109,7 +109,7 @@ BEGIN
                         ELSE 1 END;
 END$$
 
--- 회원가입. 회원(임시회원 아닌)이 있는 전화번호는 -60003
+-- 회원가입. 회원(임시회원, 탈퇴 신청 아닌)이 있는 전화번호는 -60003; 탈퇴한 회원의 전화번호는 새 회원으로 재가입
 DROP PROCEDURE IF EXISTS Usp_Web_Set_Userinfo_Insert$$
 CREATE PROCEDURE Usp_Web_Set_Userinfo_Insert(IN p_pwd VARCHAR(100), IN p_phone VARCHAR(20), IN p_birth_year VARCHAR(4), IN p_birth_month VARCHAR(2),
     IN p_birth_day VARCHAR(2), IN p_email VARCHAR(100), IN p_sex VARCHAR(1), IN p_addr VARCHAR(200), IN p_device_id VARCHAR(200),
@@ -117,7 +117,7 @@ CREATE PROCEDURE Usp_Web_Set_Userinfo_Insert(IN p_pwd VARCHAR(100), IN p_phone V
 proc: BEGIN
     DECLARE v_salt CHAR(32) DEFAULT MD5(UUID());
     SET p_u_idx_out = 0;
-    IF EXISTS (SELECT 1 FROM userinfo WHERE phone = p_phone AND u_status <> 0) THEN SET p_result = -60003; LEAVE proc; END IF;
+    IF EXISTS (SELECT 1 FROM userinfo WHERE phone = p_phone AND u_status NOT IN (0, 2)) THEN SET p_result = -60003; LEAVE proc; END IF;
     INSERT INTO userinfo (pwd_salt, pwd_hash, phone, birth_Year, birth_Month, birth_Day, email, sex, addr, device_id, app_id, os_type, u_status)
     VALUES (v_salt, SHA2(CONCAT(v_salt, p_pwd), 256), p_phone, COALESCE(p_birth_year, ''), COALESCE(p_birth_month, ''), COALESCE(p_birth_day, ''),
             COALESCE(p_email, ''), COALESCE(p_sex, ''), COALESCE(p_addr, ''), COALESCE(p_device_id, ''), COALESCE(p_app_id, ''), COALESCE(p_os_type, ''), 1);

@@ -84,6 +84,27 @@ namespace Velveria.Tests
         }
 
         [Fact]
+        public void A_member_who_left_rejoins_on_the_same_phone_as_a_new_member()
+        {
+            string phone = Api.NewPhone();
+            int old = Api.Member(phone, "old-pw");
+            Assert.Equal(1, (int)Api.Post("MyWallet/Set_User_Leave", ("u_idx", old), ("pwd", "old-pw"))[0]["ResultCode"]);
+
+            var auth = Api.Confirmed("send_sms_for_rejoin", phone);
+            JsonNode SignUp() => Api.Post("User/Set_Userinfo_Insert", ("pwd", "new-pw"), ("pwd2", "new-pw"), ("phone", phone),
+                ("os_type", "android"), ("auth_idx", auth.Idx), ("auth_num", auth.Code))[0];
+            var joined = SignUp();
+            Assert.Equal(1, (int)joined["ResultCode"]);
+            int u_idx = (int)joined["u_idx"];
+            Assert.NotEqual(old, u_idx);
+
+            Assert.Equal(u_idx, (int)Login(phone, "new-pw")["u_idx"]);
+            var lookup = Api.Post("User/send_sms_for_join", ("auth_phone", phone))[0];
+            Assert.Equal((-40002, u_idx), ((int)lookup["ResultCode"], (int)lookup["ResultData"][0]["u_idx"]));
+            Assert.Equal(-60003, (int)SignUp()["ResultCode"]);   // the new member is active
+        }
+
+        [Fact]
         public void Settings_change_only_the_flags_given_and_show_in_App_Get_Userinfo()
         {
             int u_idx = Api.NewUser();
@@ -108,6 +129,7 @@ namespace Velveria.Tests
             Assert.Equal(-30000, (int)Api.Post("User/Set_Userinfo_Hold", ("phone", phone), ("auth_idx", auth.Idx), ("auth_num", "00000"))[0]["ResultCode"]);
             Assert.Equal(1, (int)Api.Post("User/Set_Userinfo_Hold", ("phone", phone), ("auth_idx", auth.Idx), ("auth_num", auth.Code))[0]["ResultCode"]);
             Assert.Equal(-60004, (int)Api.Post("User/Set_Userinfo_Login", ("pwd", "pw"), ("phone", phone), ("auth_idx", auth.Idx), ("auth_num", auth.Code))[0]["ResultCode"]);
+            Assert.Equal(-60003, (int)Api.Post("User/Set_Userinfo_Insert", ("pwd", "pw"), ("pwd2", "pw"), ("phone", phone), ("auth_idx", auth.Idx), ("auth_num", auth.Code))[0]["ResultCode"]);
         }
 
         [Fact]
