@@ -2,10 +2,12 @@
 DELIMITER $$
 
 -- 쿠폰 리스트 (가맹점의 쿠폰). available 'Y': 지금 받을 수 있는 것만 (코인 충분, 수량 남음, 기간 안)
+-- 검색어가 있으면 쿠폰 제목이나 가맹점 이름에 든 것만
 -- sort: '' / distance 가까운 순, coin 코인 적은 순, new 최근 등록 순
 DROP PROCEDURE IF EXISTS Usp_Web_Get_Coupon_List$$
 CREATE PROCEDURE Usp_Web_Get_Coupon_List(IN p_u_idx INT, IN p_latitude VARCHAR(20), IN p_longitude VARCHAR(20),
-    IN p_coupon_category VARCHAR(20), IN p_sort VARCHAR(20), IN p_available VARCHAR(1), IN p_page INT, OUT p_totalpage INT)
+    IN p_coupon_category VARCHAR(20), IN p_sort VARCHAR(20), IN p_available VARCHAR(1),
+    IN p_searchText VARCHAR(100), IN p_page INT, OUT p_totalpage INT)
 BEGIN
     DECLARE v_coin INT;
     DECLARE v_lat DOUBLE;
@@ -26,7 +28,9 @@ BEGIN
                      AND NOW() BETWEEN m.start_date AND m.end_date THEN 'Y' ELSE 'N' END AS available
     FROM coupon_master m
     JOIN shop s ON s.shop_idx = m.shop_idx
-    WHERE (COALESCE(p_coupon_category, '') = '' OR m.coupon_category = p_coupon_category);
+    WHERE (COALESCE(p_coupon_category, '') = '' OR m.coupon_category = p_coupon_category)
+      AND (COALESCE(p_searchText, '') = '' OR m.coupon_title LIKE CONCAT('%', p_searchText, '%')
+           OR s.shop_name LIKE CONCAT('%', p_searchText, '%'));
 
     IF p_available = 'Y' THEN
         DELETE FROM tmp_coupon_list WHERE available = 'N';

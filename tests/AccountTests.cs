@@ -28,6 +28,7 @@ namespace Velveria.Tests
             (string, object)[] form = { ("auth_phone", phone), ("auth_idx", auth.Idx), ("auth_num", auth.Code), ("userMail", to) };
 
             Assert.Equal(-30000, (int)Api.Post("User/Set_Userinfo_TempPassword_update", ("auth_phone", phone), ("auth_idx", auth.Idx), ("auth_num", "00000"), ("userMail", to))[0]["ResultCode"]);
+            Assert.Equal(-20000, (int)Api.Post("User/Set_Userinfo_TempPassword_update", ("auth_phone", phone), ("auth_idx", auth.Idx), ("auth_num", "000000000000"), ("userMail", to))[0]["ResultCode"]);
             Assert.Equal(1, (int)Api.Post("User/Set_Userinfo_TempPassword_update", form)["ResultCode"]);
 
             string mail = Directory.GetFiles(Path.Combine(Api.RunFolder, "mail")).Select(File.ReadAllText).Single(m => m.Contains("To: " + to));
@@ -73,6 +74,8 @@ namespace Velveria.Tests
         {
             string phone = Api.NewPhone();
             var member = Member(phone, "pw");
+            var sent = Api.Post("User/send_sms_for_leave", ("u_idx", member.U_idx), ("auth_phone", phone))[0];
+            Assert.Equal(1, (int)Api.Post("User/Set_Auth_CheckProcess", ("auth_idx", sent["auth_idx"]), ("auth_phone", phone), ("auth_num", Api.SmsCode(phone)))[0]["ResultCode"]);
 
             var refused = Api.Post("MyWallet/Set_User_Leave", ("u_idx", member.U_idx), ("pwd", "wrong"))[0];
             Assert.Equal((-60002, ""), ((int)refused["ResultCode"], (string)refused["deleteDate"]));

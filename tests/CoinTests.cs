@@ -97,6 +97,7 @@ namespace Velveria.Tests
             int u = UserWithCoins(1);
 
             Assert.Equal(-70005, (int)UseByPassword(u, 2, "1234", 1)["ResultCode"]);
+            Assert.Equal(-20000, (int)UseByPassword(u, 2, new string('1', 101), 1)["ResultCode"]);   // longer than a shop password can be: the call fails
             Assert.Equal(-70001, (int)UseByBeacon(u, "999", "9", 1)["ResultCode"]);
             var tooMany = UseByPassword(u, 2, "5678", 2);
             Assert.Equal((-70004, 1), ((int)tooMany["ResultCode"], (int)tooMany["totalCoin"]));

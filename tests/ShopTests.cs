@@ -96,6 +96,9 @@ namespace Velveria.Tests
             int tcnt = (int)Post("Get_ShopReview_List", ("shop_idx", 2))["tcnt"];
             Assert.Equal(tcnt, (int)detail["tcnt"]);
             Assert.Equal(Math.Min(tcnt, 10), detail["shop_review"].AsArray().Count);
+
+            var failed = Post("Get_Shopinfo_Detail", ("u_idx", user), ("shop_idx", 2), ("page", 300000000));   // the review page query fails
+            Assert.Equal((-20004, System.Text.Json.JsonValueKind.String), ((int)failed["ResultCode"], failed["errorLog"].GetValueKind()));
         }
 
         [Fact]

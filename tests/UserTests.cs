@@ -41,6 +41,7 @@ namespace Velveria.Tests
             Assert.Equal(u_idx, (int)ok["u_idx"]);
             Assert.Equal(newPhone, (string)Info(u_idx)["phone"]);
             Assert.Equal("ios", (string)Info(u_idx)["os_type"]);
+            Api.Confirmed("send_sms_for_login", "+82" + Api.NewPhone().Substring(1));   // the code reaches "+82..." as typed
         }
 
         [Fact]
@@ -101,6 +102,7 @@ namespace Velveria.Tests
             Assert.Equal(u_idx, (int)Login(phone, "new-pw")["u_idx"]);
             var lookup = Api.Post("User/send_sms_for_join", ("auth_phone", phone))[0];
             Assert.Equal((-40002, u_idx), ((int)lookup["ResultCode"], (int)lookup["ResultData"][0]["u_idx"]));
+            Assert.Equal(new[] { "u_idx", "u_status" }, lookup["ResultData"][0].AsObject().Select(c => c.Key));
             Assert.Equal(-60003, (int)SignUp()["ResultCode"]);   // the new member is active
         }
 

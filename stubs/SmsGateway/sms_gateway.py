@@ -1,7 +1,7 @@
 # Stand-in for the SMS gateway that NihSms posts to (the text-message service of the
 # live system cannot be had here). It takes NihSms's form post, decodes the message
 # (to_message is the hex of the UTF-16BE text), appends number, text and time to an
-# outbox file, and answers a body in which SUCCESS stands after the first character.
+# outbox file, and answers a body that begins with the status word (SUCCESS).
 #
 #   python3 sms_gateway.py PORT OUTBOX_FILE
 import datetime
@@ -18,11 +18,11 @@ class SmsHandler(BaseHTTPRequestHandler):
         try:
             text = bytes.fromhex(form.get("to_message", [""])[0]).decode("utf-16-be")
         except ValueError:
-            self.answer(400, "R FAIL BADMESSAGE")
+            self.answer(400, "FAIL BADMESSAGE")
             return
         with open(self.server.outbox, "a", encoding="utf-8") as outbox:
             outbox.write("%s\t%s\t%s\n" % (number, text.replace("\n", " "), datetime.datetime.now().isoformat(timespec="seconds")))
-        self.answer(200, "R SUCCESS")
+        self.answer(200, "SUCCESS")
 
     def answer(self, status, text):
         data = text.encode("utf-8")

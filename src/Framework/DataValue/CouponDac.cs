@@ -5,11 +5,11 @@ namespace Velveria.Framework.DataValue.Coupon
     public class CouponDac
     {
         // 쿠폰 리스트
-        public DataTable Usp_Web_Get_Coupon_List(int u_idx, string latitude, string longitude, string coupon_category, string sort, string available, int page, out int totalpage)
+        public DataTable Usp_Web_Get_Coupon_List(int u_idx, string latitude, string longitude, string coupon_category, string sort, string available, string searchText, int page, out int totalpage)
         {
             return new DbProcedure("Usp_Web_Get_Coupon_List")
                 .In("p_u_idx", u_idx).In("p_latitude", latitude).In("p_longitude", longitude).In("p_coupon_category", coupon_category)
-                .In("p_sort", sort).In("p_available", available).Paged(page, out totalpage);
+                .In("p_sort", sort).In("p_available", available).In("p_searchText", searchText).Paged(page, out totalpage);
         }
 
         // 쿠폰 상세

@@ -23,7 +23,7 @@ namespace web.velveria.co.kr.Controllers
                 // Create a Web transport for sending email.
                 var credentials = new System.Net.NetworkCredential("SENDGRID_USERNAME", "SENDGRID_PASSWORD");
                 var transportWeb = new Web(credentials);
-                transportWeb.DeliverAsync(myMessage);
+                System.Threading.Tasks.Task.Run(() => transportWeb.DeliverAsync(myMessage)).GetAwaiter().GetResult();
             }
             catch (Exception projectError)
             {
@@ -73,7 +73,7 @@ namespace web.velveria.co.kr.Controllers
                            "<table cellpadding='0' cellspacing='0' border='0' width='600'>" +
                                "<tbody>" +
                                "<tr>" +
-                                   "<td style='font-size:13px;color:#1a1a1a;font-family:Malgun Gothic,dotum;line-height:20px;'>본 메일은 발신 전용으로 추가 문의사항이나 궁금사항은 서비스센터(0000-0000) 또는 <br /><a href='support@mail.example' style='color:#656565;text-decoration:none;'>support@mail.example</a>로 문의주시기 바랍니다.</td>" +
+                                   "<td style='font-size:13px;color:#1a1a1a;font-family:Malgun Gothic,dotum;line-height:20px;'>본 메일은 발신 전용으로 추가 문의사항이나 궁금사항은 서비스센터(0000-0000) 또는 <br /><a href='mailto:support@mail.example' style='color:#656565;text-decoration:none;'>support@mail.example</a>로 문의주시기 바랍니다.</td>" +
 
                                "</tr>" +
 

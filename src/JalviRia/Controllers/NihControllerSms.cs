@@ -42,22 +42,26 @@ namespace web.velveria.co.kr.Controllers
                 serverRequest.Method = "POST";
                 serverRequest.ServicePoint.Expect100Continue = false;
 
-                string post_param = string.Format("usercode=YOUR_USERCODE&deptcode=YOUR_DEPTCODE&group_name={0}&from_num1=02&from_num2=000&from_num3=0000&member=YOUR_MEMBER_ID&rurl={1}&to_message={2}&Encoding=UNICODE", phoneNum, urlInfo, strHexMsg);
+                string post_param = string.Format("usercode=YOUR_USERCODE&deptcode=YOUR_DEPTCODE&group_name={0}&from_num1=02&from_num2=000&from_num3=0000&member=YOUR_MEMBER_ID&rurl={1}&to_message={2}&Encoding=UNICODE", HttpUtility.UrlEncode(phoneNum), urlInfo, strHexMsg);
 
                 byte[] btPostParam = System.Text.Encoding.UTF8.GetBytes(post_param);
 
                 serverRequest.ContentType = "application/x-www-form-urlencoded;charset=UTF-8";
                 serverRequest.ContentLength = btPostParam.Length;
 
-                Stream OutStream = serverRequest.GetRequestStream();
-                OutStream.Write(btPostParam, 0, btPostParam.Length);
-                OutStream.Close();
+                using (Stream OutStream = serverRequest.GetRequestStream())
+                {
+                    OutStream.Write(btPostParam, 0, btPostParam.Length);
+                    OutStream.Close();
+                }
 
-                HttpWebResponse serverResponse = (HttpWebResponse)serverRequest.GetResponse();
-                Stream dataStream = serverResponse.GetResponseStream();
-                StreamReader reader = new StreamReader(dataStream, System.Text.Encoding.Default);
-                responsedata = reader.ReadToEnd();
-                serverResponse.Close();
+                using (HttpWebResponse serverResponse = (HttpWebResponse)serverRequest.GetResponse())
+                {
+                    Stream dataStream = serverResponse.GetResponseStream();
+                    StreamReader reader = new StreamReader(dataStream, System.Text.Encoding.Default);
+                    responsedata = reader.ReadToEnd();
+                    serverResponse.Close();
+                }
 
                 SmsModel.ResultCode = SmsResult(responsedata);
             }
@@ -74,16 +78,16 @@ namespace web.velveria.co.kr.Controllers
         {
             int codeVal;
 
-            if (code.IndexOf("SUCCESS") > 0)
+            if (code.IndexOf("SUCCESS") >= 0)
             {
                 codeVal = 1;
             }
-            else if (code.IndexOf("FAIL NEEDCASH") > 0)
+            else if (code.IndexOf("FAIL NEEDCASH") >= 0)
             {
                 codeVal = 10000;
                
             }
-            else if (code.IndexOf("FAIL CALLDATAREJECT") > 0)
+            else if (code.IndexOf("FAIL CALLDATAREJECT") >= 0)
             {
                 //수신번호가 DNC 등록번호를경우 발송이제한됩니다.
                 codeVal = 10001;

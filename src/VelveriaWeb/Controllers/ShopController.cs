@@ -123,8 +123,8 @@ namespace web.velveria.co.kr.Controllers
             }
             catch (Exception e)
             {
-                dicRes.Add("ResultCode", EnumMgr.ErrorCode.Err_System);
-                dicRes.Add("errorLog", e);
+                dicRes["ResultCode"] = EnumMgr.ErrorCode.Err_System;
+                dicRes.Add("errorLog", e.Message);
                 LogDac _logDac = new LogDac();
                 _logDac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.Err_System, JsonConvert.SerializeObject(dicRes, Formatting.Indented), e.Message, "web", "Exception", controller + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientips);
             }
@@ -165,7 +165,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception e)
             {
                 dicRes.Add("ResultCode", EnumMgr.ErrorCode.Err_System);
-                dicRes.Add("errorLog", e);
+                dicRes.Add("errorLog", e.Message);
                 LogDac _logDac = new LogDac();
                 _logDac.Usp_Web_Log_insert((int)EnumMgr.ErrorCode.Err_System, JsonConvert.SerializeObject(dicRes, Formatting.Indented), e.Message, "web", "Exception", ControllerContext.RouteData.Values["controller"].ToString() + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), Request.UserHostAddress);
             }

@@ -43,7 +43,7 @@ namespace web.velveria.co.kr.Controllers
             catch (System.Exception e)
             {
                 //System.Exception발생시
-                record.Add("ResultCode", EnumMgr.ErrorCode.TryCatchException);
+                record["ResultCode"] = EnumMgr.ErrorCode.TryCatchException;
                 new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.TryCatchException, JsonConvert.SerializeObject(record, Formatting.Indented), e.Message, "web", "Exception", Controller + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), strHostAddr);
             }
 
@@ -167,7 +167,7 @@ namespace web.velveria.co.kr.Controllers
             catch (System.Exception e)
             {
                 //System.Exception발생시
-                record.Add("ResultCode", EnumMgr.ErrorCode.TryCatchException);
+                record["ResultCode"] = EnumMgr.ErrorCode.TryCatchException;
                 new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.TryCatchException, JsonConvert.SerializeObject(record, Formatting.Indented), e.Message, "web", "Exception", Controller + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), strHostAddr);
             }
 

@@ -53,7 +53,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     int t_status = Convert.ToInt32(dt.Rows[0]["u_status"]);
                     tempDic.Add("ResultCode", ErrorCode.RESULT_ALREADY_COMPLETED_TRANSACTION);
-                    tempDic.Add("ResultData", dt);
+                    tempDic.Add("ResultData", dt.DefaultView.ToTable(false, "u_idx", "u_status"));
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
                     return Content(resultCont);
@@ -336,6 +336,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     tempDic.Add("ResultCode", ErrorCode.RESULT_USER_LEAVE);
                 }
+                tempDic.Add("auth_idx", auth_idx);
                 tempDic.Add("ResultData", dt);
 
             }
@@ -1059,6 +1060,7 @@ namespace web.velveria.co.kr.Controllers
             }
             catch (Exception ex)
             {
+                tempDic["ResultCode"] = ErrorCode.SYSTEM_ERROR;
                 new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
             }
             objList.Add(tempDic);

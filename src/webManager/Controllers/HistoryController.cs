@@ -291,7 +291,7 @@ namespace web.velveria.co.kr.Controllers
             }
             catch (Exception exception)
             {
-                resultJson.Add("ResultCode", Velveria.Framework.Manager.EnumMgr.ErrorCode.UNDEFINED_ERROR_STATUS);
+                resultJson["ResultCode"] = Velveria.Framework.Manager.EnumMgr.ErrorCode.UNDEFINED_ERROR_STATUS;
                 new Velveria.Framework.DataValue.Log.LogDac().Usp_Web_Log_insert((int)Velveria.Framework.Manager.EnumMgr.ErrorCode.UNDEFINED_ERROR_STATUS
                                                                                   , JsonConvert.SerializeObject(resultJson, Formatting.Indented)
                                                                                   , exception.Message

@@ -49,7 +49,7 @@ namespace web.velveria.co.kr.Controllers
             }
             catch (Exception ex)
             {
-                jsonItem.Add("ResultCode", EnumMgr.ErrorCode.ServerError);
+                jsonItem["ResultCode"] = EnumMgr.ErrorCode.ServerError;
 
                 new LogDac().Usp_Web_Log_insert(-20000,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
@@ -297,7 +297,7 @@ namespace web.velveria.co.kr.Controllers
             }
             catch (Exception ex)
             {
-                jsonItem.Add("ResultCode", EnumMgr.ErrorCode.ServerError);
+                jsonItem["ResultCode"] = EnumMgr.ErrorCode.ServerError;
 
                 new LogDac().Usp_Web_Log_insert(-20000,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
@@ -376,7 +376,7 @@ namespace web.velveria.co.kr.Controllers
             }
             catch (Exception ex)
             {
-                jsonItem.Add("ResultCode", ex.Message);
+                jsonItem["ResultCode"] = EnumMgr.ErrorCode.ServerError;
 
                 new LogDac().Usp_Web_Log_insert(-20000,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),

@@ -289,7 +289,7 @@ namespace web.velveria.co.kr.Controllers
                 catch (Exception ex)
                 {
                     new LogDac().Usp_Web_Log_insert(
-                    (int)Velveria.Framework.Manager.EnumMgr.ErrorCode.Exception,string.Format("ResultCode",Velveria.Framework.Manager.EnumMgr.ErrorCode.Exception),
+                    (int)Velveria.Framework.Manager.EnumMgr.ErrorCode.Exception,string.Format("ResultCode = {0}",Velveria.Framework.Manager.EnumMgr.ErrorCode.Exception),
                     ex.Message,
                     "web",
                     "Exception",
@@ -351,7 +351,7 @@ namespace web.velveria.co.kr.Controllers
                     {
                         new LogDac().Usp_Web_Log_insert(
                             ResultCode,
-                            string.Format("ResultCode = {0}, error = {1}", message, ResultCode),
+                            string.Format("ResultCode = {0}, error = {1}", ResultCode, message),
                             "ResultCode != 1",
                             "web",
                             "param",

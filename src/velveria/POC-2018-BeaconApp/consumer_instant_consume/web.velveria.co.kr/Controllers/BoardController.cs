@@ -47,7 +47,7 @@ namespace web.velveria.co.kr.Controllers
             }
             catch (Exception ex)
             {
-                objlist.Add("ResultCode", Velveria.Framework.Manager.EnumMgr.ErrorCode.exceptionerror);
+                objlist["ResultCode"] = Velveria.Framework.Manager.EnumMgr.ErrorCode.exceptionerror;
                 LogDac logServerLayer = new LogDac();
                 logServerLayer.Usp_Web_Log_insert((int)Velveria.Framework.Manager.EnumMgr.ErrorCode.exceptionerror, JsonConvert.SerializeObject(objlist, Formatting.Indented), ex.Message, "web", "Exception", controllername + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
             }

@@ -29,7 +29,7 @@ namespace web.velveria.co.kr.Controllers
                 if (ModelState.IsValid)
                 {
                     CouponDac ServiceLayer = new CouponDac();
-                    DataTable ResultDataList = ServiceLayer.Usp_Web_Get_Coupon_List( u_idx, latitude, longitude, coupon_category, sort, available, page, out totalpage);
+                    DataTable ResultDataList = ServiceLayer.Usp_Web_Get_Coupon_List( u_idx, latitude, longitude, coupon_category, sort, available, searchText, page, out totalpage);
                     
                     objlist.Add("ResultCode", 1);
                     objlist.Add("ResultData", ResultDataList);
@@ -382,7 +382,7 @@ namespace web.velveria.co.kr.Controllers
             }
             catch (Exception ex)
             {
-                objlist.Add("ResultCode", Velveria.Framework.Manager.EnumMgr.ErrorCode.exceptionerror);
+                objlist["ResultCode"] = Velveria.Framework.Manager.EnumMgr.ErrorCode.exceptionerror;
                 LogDac logServerLayer = new LogDac();
                 logServerLayer.Usp_Web_Log_insert((int)Velveria.Framework.Manager.EnumMgr.ErrorCode.exceptionerror, JsonConvert.SerializeObject(objlist, Formatting.Indented), ex.Message, "web", "Exception", controllername + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
             }
