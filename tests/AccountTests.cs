@@ -74,8 +74,7 @@ namespace Velveria.Tests
         {
             string phone = Api.NewPhone();
             var member = Member(phone, "pw");
-            var sent = Api.Post("User/send_sms_for_leave", ("u_idx", member.U_idx), ("auth_phone", phone))[0];
-            Assert.Equal(1, (int)Api.Post("User/Set_Auth_CheckProcess", ("auth_idx", sent["auth_idx"]), ("auth_phone", phone), ("auth_num", Api.SmsCode(phone)))[0]["ResultCode"]);
+            Api.Confirmed("send_sms_for_leave", phone, ("u_idx", member.U_idx));
 
             var refused = Api.Post("MyWallet/Set_User_Leave", ("u_idx", member.U_idx), ("pwd", "wrong"))[0];
             Assert.Equal((-60002, ""), ((int)refused["ResultCode"], (string)refused["deleteDate"]));

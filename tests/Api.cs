@@ -47,10 +47,10 @@ namespace Velveria.Tests
             return (int)answer["user"]["u_idx"];
         }
 
-        // Asks for a code with the send_sms action and confirms it; answers (auth_idx, code).
-        public static (int Idx, string Code) Confirmed(string action, string phone)
+        // Asks for a code with the send_sms action (and the form's other fields) and confirms it; answers (auth_idx, code).
+        public static (int Idx, string Code) Confirmed(string action, string phone, params (string Name, object Value)[] form)
         {
-            var sent = Post("User/" + action, ("auth_phone", phone))[0];
+            var sent = Post("User/" + action, form.Append(("auth_phone", phone)).ToArray())[0];
             string code = SmsCode(phone);
             var check = Post("User/Set_Auth_CheckProcess", ("auth_idx", sent["auth_idx"]), ("auth_type", "1"), ("auth_phone", phone), ("auth_num", code));
             Assert.Equal(1, (int)check[0]["ResultCode"]);

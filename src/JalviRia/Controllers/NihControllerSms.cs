@@ -52,7 +52,6 @@ namespace web.velveria.co.kr.Controllers
                 using (Stream OutStream = serverRequest.GetRequestStream())
                 {
                     OutStream.Write(btPostParam, 0, btPostParam.Length);
-                    OutStream.Close();
                 }
 
                 using (HttpWebResponse serverResponse = (HttpWebResponse)serverRequest.GetResponse())
@@ -60,7 +59,6 @@ namespace web.velveria.co.kr.Controllers
                     Stream dataStream = serverResponse.GetResponseStream();
                     StreamReader reader = new StreamReader(dataStream, System.Text.Encoding.Default);
                     responsedata = reader.ReadToEnd();
-                    serverResponse.Close();
                 }
 
                 SmsModel.ResultCode = SmsResult(responsedata);
