@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Velveria.Tests
 {
-    // Temporary password by mail, my-wallet account changes, address lookup (issue 5).
+    // Temporary password by mail, my-wallet account changes, address lookup.
     public class AccountTests
     {
         // A member with the phone and password; answers its u_idx and a confirmed login code for later logins.

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Velveria.Tests
 {
-    // Users and SMS authentication (issue 4): codes come from the SMS gateway stand-in's outbox.
+    // Users and SMS authentication: codes come from the SMS gateway stand-in's outbox.
     public class UserTests
     {
         private static JsonNode Login(string phone, string pwd, string new_phone = "")
