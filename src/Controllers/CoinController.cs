@@ -35,7 +35,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     jsonItem.Add("ResultCode", EnumMgr.ErrorCode.BadRequest);
 
-                    new LogDac().Usp_Web_Log_insert(-10000,
+                    new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.BadRequest,
                         Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                         Newtonsoft.Json.JsonConvert.SerializeObject(ModelState.Values, Newtonsoft.Json.Formatting.Indented),
                         "web",
@@ -51,7 +51,7 @@ namespace web.velveria.co.kr.Controllers
             {
                 jsonItem["ResultCode"] = EnumMgr.ErrorCode.ServerError;
 
-                new LogDac().Usp_Web_Log_insert(-20000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.ServerError,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                     ex.Message,
                     "web",
@@ -92,7 +92,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     jsonItem.Add("ResultCode", EnumMgr.ErrorCode.BadRequest);
 
-                    new LogDac().Usp_Web_Log_insert(-10000,
+                    new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.BadRequest,
                         Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                         Newtonsoft.Json.JsonConvert.SerializeObject(ModelState.Values, Newtonsoft.Json.Formatting.Indented),
                         "web",
@@ -108,7 +108,7 @@ namespace web.velveria.co.kr.Controllers
             {
                 jsonItem.Add("ResultCode", EnumMgr.ErrorCode.ServerError);
 
-                new LogDac().Usp_Web_Log_insert(-20000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.ServerError,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                     ex.Message,
                     "web",
@@ -150,7 +150,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     jsonItem.Add("ResultCode", EnumMgr.ErrorCode.BadRequest);
 
-                    new LogDac().Usp_Web_Log_insert(-10000,
+                    new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.BadRequest,
                         Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                         Newtonsoft.Json.JsonConvert.SerializeObject(ModelState.Values, Newtonsoft.Json.Formatting.Indented),
                         "web",
@@ -165,7 +165,7 @@ namespace web.velveria.co.kr.Controllers
             {
                 jsonItem.Add("ResultCode", EnumMgr.ErrorCode.ServerError);
 
-                new LogDac().Usp_Web_Log_insert(-20000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.ServerError,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                     ex.Message,
                     "web",
@@ -206,7 +206,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     jsonItem.Add("ResultCode", EnumMgr.ErrorCode.BadRequest);
 
-                    new LogDac().Usp_Web_Log_insert(-10000,
+                    new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.BadRequest,
                         Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                         Newtonsoft.Json.JsonConvert.SerializeObject(ModelState.Values, Newtonsoft.Json.Formatting.Indented),
                         "web",
@@ -222,7 +222,7 @@ namespace web.velveria.co.kr.Controllers
             {
                 jsonItem.Add("ResultCode", EnumMgr.ErrorCode.ServerError);
 
-                new LogDac().Usp_Web_Log_insert(-20000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.ServerError,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                     ex.Message,
                     "web",
@@ -284,7 +284,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     jsonItem.Add("ResultCode", EnumMgr.ErrorCode.BadRequest);
 
-                    new LogDac().Usp_Web_Log_insert(-10000,
+                    new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.BadRequest,
                         Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                         Newtonsoft.Json.JsonConvert.SerializeObject(ModelState.Values, Newtonsoft.Json.Formatting.Indented),
                         "web",
@@ -299,7 +299,7 @@ namespace web.velveria.co.kr.Controllers
             {
                 jsonItem["ResultCode"] = EnumMgr.ErrorCode.ServerError;
 
-                new LogDac().Usp_Web_Log_insert(-20000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.ServerError,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                     ex.Message,
                     "web",
@@ -363,7 +363,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     jsonItem.Add("ResultCode", EnumMgr.ErrorCode.BadRequest);
 
-                    new LogDac().Usp_Web_Log_insert(-10000,
+                    new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.BadRequest,
                         Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                         Newtonsoft.Json.JsonConvert.SerializeObject(ModelState.Where(m => m.Key != "pwd").Select(m => m.Value), Newtonsoft.Json.Formatting.Indented),
                         "web",
@@ -378,7 +378,7 @@ namespace web.velveria.co.kr.Controllers
             {
                 jsonItem["ResultCode"] = EnumMgr.ErrorCode.ServerError;
 
-                new LogDac().Usp_Web_Log_insert(-20000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.ServerError,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                     ex.Message,
                     "web",
@@ -443,7 +443,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     jsonItem.Add("ResultCode", EnumMgr.ErrorCode.BadRequest);
 
-                    new LogDac().Usp_Web_Log_insert(-10000,
+                    new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.BadRequest,
                         Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                         Newtonsoft.Json.JsonConvert.SerializeObject(ModelState.Values, Newtonsoft.Json.Formatting.Indented),
                         "web",
@@ -458,7 +458,7 @@ namespace web.velveria.co.kr.Controllers
             {
                 jsonItem.Add("ResultCode", EnumMgr.ErrorCode.ServerError);
 
-                new LogDac().Usp_Web_Log_insert(-20000,
+                new LogDac().Usp_Web_Log_insert((int)EnumMgr.ErrorCode.ServerError,
                     Newtonsoft.Json.JsonConvert.SerializeObject(jsonItem, Newtonsoft.Json.Formatting.Indented),
                     ex.Message,
                     "web",

@@ -47,7 +47,7 @@ namespace Velveria.Api.Controllers
         //로그 조회
         public ActionResult LogSelect(string url = "")
         {
-            if (!Request.IsLocal) return new HttpStatusCodeResult(403);
+            if (!Request.IsLocal) return new HttpStatusCodeResult(System.Net.HttpStatusCode.Forbidden);
             LogDac log = new LogDac();
             DataTable dt = log.Usp_Web_Get_Log_list(url);
             string recordsJson = JsonConvert.SerializeObject(dt, Formatting.Indented);

@@ -43,7 +43,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -121,7 +121,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
             }
             objList.Add(tempDic);
@@ -150,7 +150,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -216,7 +216,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -247,7 +247,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "u_idx error", "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "u_idx error", "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -297,7 +297,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "auth_phone error", "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "auth_phone error", "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -344,7 +344,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -374,7 +374,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -445,7 +445,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
             }
             objList.Add(tempDic);
@@ -477,7 +477,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -553,7 +553,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
             }
             objList.Add(tempDic);
@@ -601,7 +601,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
             }
             objList.Add(tempDic);
@@ -631,7 +631,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -640,7 +640,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -649,7 +649,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.RESULT_NOT_CHECK_PASSWORD);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-40006, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "pwd error", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.RESULT_NOT_CHECK_PASSWORD, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "pwd error", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -687,7 +687,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(),requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(),requestURL);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -714,7 +714,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -753,7 +753,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -781,7 +781,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.RESULT_NOT_CHECK_PASSWORD);
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert(-40006, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "pwd error", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.RESULT_NOT_CHECK_PASSWORD, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "pwd error", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
 
                         return Content(resultCont);
                     }
@@ -814,7 +814,7 @@ namespace web.velveria.co.kr.Controllers
                 else
                 {
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented),GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented),GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
                 }
 
 
@@ -823,7 +823,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -868,14 +868,14 @@ namespace web.velveria.co.kr.Controllers
                 else
                 {
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented),GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented),GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
                 }
 
             }
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -903,7 +903,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "idx error", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "idx error", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                     return Content(resultCont);
                 }
@@ -917,7 +917,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -946,7 +946,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                         return Content(resultCont);
                     }
@@ -959,7 +959,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.LZP_AUTHSMS_FAIL);//-30000
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert(-30000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.LZP_AUTHSMS_FAIL, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                         return Content(resultCont);
                     }
@@ -977,14 +977,14 @@ namespace web.velveria.co.kr.Controllers
                 else
                 {
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
                 }
 
             }
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -1012,7 +1012,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                         return Content(resultCont);
                     }
@@ -1025,7 +1025,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.LZP_AUTHSMS_FAIL);//-30000
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert(-30000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.LZP_AUTHSMS_FAIL, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
 
                         return Content(resultCont);
                     }
@@ -1055,13 +1055,13 @@ namespace web.velveria.co.kr.Controllers
                 else
                 {
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
-                    new LogDac().Usp_Web_Log_insert(-10000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
                 }
             }
             catch (Exception ex)
             {
                 tempDic["ResultCode"] = ErrorCode.SYSTEM_ERROR;
-                new LogDac().Usp_Web_Log_insert(-20000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
