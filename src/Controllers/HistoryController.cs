@@ -15,7 +15,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Get_History_min_List(int u_idx, int page = 1)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -43,7 +43,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , Request.Form.ToString()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -58,7 +58,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , Request.Form.ToString()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 
@@ -71,7 +71,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Get_History_Coin_List(int u_idx, int page = 1)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -99,7 +99,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , Request.Form.ToString()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -114,7 +114,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , Request.Form.ToString()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 
@@ -127,7 +127,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Get_History_Coupon_List(int u_idx, int page = 1)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -155,7 +155,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , Request.Form.ToString()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -170,7 +170,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , Request.Form.ToString()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 
@@ -184,7 +184,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Get_History_Donation_List(int u_idx, int page = 1)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -214,7 +214,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , Request.Form.ToString()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -229,7 +229,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , Request.Form.ToString()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 
@@ -242,7 +242,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Set_History_Coupon_Delete(int u_idx, string history_idx)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -267,7 +267,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                            , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                            , Request.Form.ToString()
                                                                                            , Request.QueryString.ToString()
-                                                                                           , userAgent
+                                                                                           , clientIP
                         );
 
 
@@ -285,7 +285,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , Request.Form.ToString()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -300,7 +300,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , Request.Form.ToString()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 
@@ -313,7 +313,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Set_History_Min_Delete(int u_idx, string history_idx)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -338,7 +338,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                            , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                            , Request.Form.ToString()
                                                                                            , Request.QueryString.ToString()
-                                                                                           , userAgent
+                                                                                           , clientIP
                         );
 
 
@@ -356,7 +356,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , Request.Form.ToString()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -371,7 +371,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , Request.Form.ToString()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 
@@ -384,7 +384,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Set_History_Coin_Delete(int u_idx, string history_idx)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -409,7 +409,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                            , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                            , Request.Form.ToString()
                                                                                            , Request.QueryString.ToString()
-                                                                                           , userAgent
+                                                                                           , clientIP
                         );
 
 
@@ -427,7 +427,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , Request.Form.ToString()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -442,7 +442,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , Request.Form.ToString()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 

@@ -32,7 +32,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Set_Userinfo_Password_update(MyWalletUserPasswordUpdate model)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -65,7 +65,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , FormWithoutPasswords()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -80,7 +80,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , FormWithoutPasswords()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 
@@ -93,7 +93,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Set_Userinfo_update(MyWalletUserinfoUpdate model)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -118,7 +118,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , Request.Form.ToString()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -133,7 +133,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , Request.Form.ToString()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 
@@ -146,7 +146,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Set_User_Leave(MyWalletUserLeave model)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -173,7 +173,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                            , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                            , FormWithoutPasswords()
                                                                                            , Request.QueryString.ToString()
-                                                                                           , userAgent
+                                                                                           , clientIP
                         );
 
 
@@ -191,7 +191,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , FormWithoutPasswords()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -206,7 +206,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , FormWithoutPasswords()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 
@@ -219,7 +219,7 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Set_CoinAutoExchange_Update(CoinAutoExchangeLeave model)
         {
-            string userAgent = Request.UserHostAddress;
+            string clientIP = Request.UserHostAddress;
             string controllerName = this.ControllerContext.RouteData.Values["controller"].ToString(); // 컨트롤러 이름
             List<object> contentResult = new List<object>();
             Dictionary<string, object> resultJson = new Dictionary<string, object>();
@@ -244,7 +244,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                       , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                       , Request.Form.ToString()
                                                                                       , Request.QueryString.ToString()
-                                                                                      , userAgent
+                                                                                      , clientIP
                     );
                 }
             }
@@ -259,7 +259,7 @@ namespace web.velveria.co.kr.Controllers
                                                                                   , controllerName + "/" + System.Reflection.MethodBase.GetCurrentMethod().Name
                                                                                   , Request.Form.ToString()
                                                                                   , Request.QueryString.ToString()
-                                                                                  , userAgent
+                                                                                  , clientIP
                 );
             }
 

@@ -29,8 +29,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult send_sms_for_join(string auth_phone)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -43,7 +43,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -121,7 +121,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
             }
             objList.Add(tempDic);
@@ -137,8 +137,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult send_sms_for_login(string auth_phone)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -150,7 +150,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -216,7 +216,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -234,8 +234,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult send_sms_for_leave(SendSMSModel model)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -247,7 +247,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "u_idx error", "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "u_idx error", "web", "param", string.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -297,7 +297,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "auth_phone error", "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "auth_phone error", "web", "param", string.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -344,7 +344,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -361,8 +361,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult send_sms_for_rejoin(string auth_phone)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -374,7 +374,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -445,7 +445,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
             }
             objList.Add(tempDic);
@@ -464,8 +464,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult send_sms_for_password(SendSMSModel model)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -477,7 +477,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", string.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -535,7 +535,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic["ResultCode"] = ErrorCode.RESULT_SMS_AUTH;
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert(result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "resultCode != 1", "web", "resultCode", string.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert(result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "resultCode != 1", "web", "resultCode", string.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                         return Content(resultCont);
                     }
@@ -553,7 +553,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(reqeustController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", String.Concat(requestController, "/", MethodBase.GetCurrentMethod().Name), Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
             }
             objList.Add(tempDic);
@@ -578,8 +578,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult Set_Auth_CheckProcess(CheckSMSModel model)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -601,7 +601,7 @@ namespace web.velveria.co.kr.Controllers
             {
 
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
             }
             objList.Add(tempDic);
@@ -616,8 +616,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult Set_Userinfo_Insert(JoinModel model)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -631,7 +631,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -640,7 +640,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -649,7 +649,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.RESULT_NOT_CHECK_PASSWORD);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.RESULT_NOT_CHECK_PASSWORD, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "pwd error", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.RESULT_NOT_CHECK_PASSWORD, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "pwd error", "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -661,7 +661,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.RESULT_SMS_AUTH);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(auth_result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "auth_result != 1", "web", "auth_result", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert(auth_result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "auth_result != 1", "web", "auth_result", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -675,7 +675,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", result);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "ResultCode", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert(result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "ResultCode", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
                     return Content(resultCont);
                 }
                 tempDic.Add("ResultCode", result);
@@ -687,7 +687,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(),requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(),clientIP);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -701,8 +701,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult Set_Userinfo_Login(LoginModel model)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -714,7 +714,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), GetModelStateForLog(), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -742,7 +742,7 @@ namespace web.velveria.co.kr.Controllers
                 {
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert(result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "ResultCode", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert(result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "ResultCode", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
                     return Content(resultCont);
                 }
                 tempDic.Add("u_idx", ResultData);
@@ -753,7 +753,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -766,8 +766,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Set_Userinfo_Tempuser_Join(JoinTempModel model)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -781,7 +781,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.RESULT_NOT_CHECK_PASSWORD);
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.RESULT_NOT_CHECK_PASSWORD, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "pwd error", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.RESULT_NOT_CHECK_PASSWORD, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "pwd error", "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
 
                         return Content(resultCont);
                     }
@@ -804,7 +804,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", result);
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert(result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert(result, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
                         return Content(resultCont);
                     }
 
@@ -814,7 +814,7 @@ namespace web.velveria.co.kr.Controllers
                 else
                 {
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented),GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented),GetModelStateForLog(), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
                 }
 
 
@@ -823,7 +823,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -836,8 +836,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ContentResult Set_Userinfo_Tempuser_Transfer(JoinTemptransferModel model)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -868,14 +868,14 @@ namespace web.velveria.co.kr.Controllers
                 else
                 {
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented),GetModelStateForLog(), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented),GetModelStateForLog(), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
                 }
 
             }
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", requestController + "/" + MethodBase.GetCurrentMethod().Name, GetFormForLog(), Request.QueryString.ToString(), clientIP);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -890,8 +890,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult Get_Userinfo(int u_idx)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -903,7 +903,7 @@ namespace web.velveria.co.kr.Controllers
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                     objList.Add(tempDic);
                     resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "idx error", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "idx error", "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                     return Content(resultCont);
                 }
@@ -917,7 +917,7 @@ namespace web.velveria.co.kr.Controllers
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -931,8 +931,8 @@ namespace web.velveria.co.kr.Controllers
         [HttpPost]
         public ActionResult Set_Userinfo_Hold(UserHoldModel model)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -946,7 +946,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                         return Content(resultCont);
                     }
@@ -959,7 +959,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.LZP_AUTHSMS_FAIL);//-30000
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.LZP_AUTHSMS_FAIL, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.LZP_AUTHSMS_FAIL, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                         return Content(resultCont);
                     }
@@ -969,7 +969,7 @@ namespace web.velveria.co.kr.Controllers
                     {
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert(-30000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert(-30000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                         return Content(resultCont);
                     }
@@ -977,14 +977,14 @@ namespace web.velveria.co.kr.Controllers
                 else
                 {
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
                 }
 
             }
             catch (Exception ex)
             {
                 tempDic.Add("ResultCode", ErrorCode.SYSTEM_ERROR);
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
@@ -998,8 +998,8 @@ namespace web.velveria.co.kr.Controllers
         /// <returns></returns>
         public ActionResult Set_Userinfo_TempPassword_update(UserTempPwdUpdateModel model)
         {
-            var requestURL = Request.UserHostAddress;
-            var reqeustController = ControllerContext.RouteData.Values["controller"].ToString();
+            var clientIP = Request.UserHostAddress;
+            var requestController = ControllerContext.RouteData.Values["controller"].ToString();
             List<object> objList = new List<object>();
             Dictionary<string, object> tempDic = new Dictionary<string, object>();
             string resultCont = string.Empty;
@@ -1012,7 +1012,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                         return Content(resultCont);
                     }
@@ -1025,7 +1025,7 @@ namespace web.velveria.co.kr.Controllers
                         tempDic.Add("ResultCode", ErrorCode.LZP_AUTHSMS_FAIL);//-30000
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.LZP_AUTHSMS_FAIL, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert((int)ErrorCode.LZP_AUTHSMS_FAIL, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                         return Content(resultCont);
                     }
@@ -1037,7 +1037,7 @@ namespace web.velveria.co.kr.Controllers
                     {
                         objList.Add(tempDic);
                         resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
-                        new LogDac().Usp_Web_Log_insert(-30000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                        new LogDac().Usp_Web_Log_insert(-30000, JsonConvert.SerializeObject(tempDic, Formatting.Indented), "ResultCode != 1", "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
 
                         return Content(resultCont);
                     }
@@ -1055,13 +1055,13 @@ namespace web.velveria.co.kr.Controllers
                 else
                 {
                     tempDic.Add("ResultCode", ErrorCode.INVALID_ARGUMENT);
-                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                    new LogDac().Usp_Web_Log_insert((int)ErrorCode.INVALID_ARGUMENT, JsonConvert.SerializeObject(tempDic, Formatting.Indented), JsonConvert.SerializeObject(ModelState.Values, Formatting.Indented), "web", "param", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
                 }
             }
             catch (Exception ex)
             {
                 tempDic["ResultCode"] = ErrorCode.SYSTEM_ERROR;
-                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", reqeustController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), requestURL);
+                new LogDac().Usp_Web_Log_insert((int)ErrorCode.SYSTEM_ERROR, JsonConvert.SerializeObject(tempDic, Formatting.Indented), ex.Message, "web", "Exception", requestController + "/" + MethodBase.GetCurrentMethod().Name, Request.Form.ToString(), Request.QueryString.ToString(), clientIP);
             }
             objList.Add(tempDic);
             resultCont = JsonConvert.SerializeObject(objList, Formatting.Indented);
